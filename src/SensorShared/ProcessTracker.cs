@@ -1,0 +1,12 @@
+namespace SensorShared
+{
+    /// <summary>
+    /// Holds no state or behavior.
+    /// </summary>
+    public class ProcessTracker
+    {
+        public ProcessTracker()
+        {
+        }
+    }
+}
