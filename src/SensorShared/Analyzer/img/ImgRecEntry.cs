@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace SensorShared.Analyzer.img;
+
+public class ImgRecEntry
+{
+    public Point Position { get; set; }
+    public ColorTester ColorTester { get; set; }
+}
