@@ -15,7 +15,7 @@ namespace SensorCore
     /// </summary>
     public class MainApplication
     {
-        public static int ActivationPollIntervalInMs = 3000;
+        private const int ActivationPollIntervalInMs = 3000;
 
         [STAThread]
         public static void Main()
