@@ -19,11 +19,10 @@ namespace SensorShared
                 if (registryKey != null)
                 {
                     var value = registryKey.GetValue(appname) as string;
-                   
+                    registryKey.Close();
+
                     if (value != null && File.Exists(value))
                         return true;
-                    // The key is left open when this returns true.
-                    registryKey.Close();
                 }
             }
             catch(Exception e)

@@ -83,7 +83,7 @@ public class AnalyzerTests
             (from x in Enumerable.Range(0, w) from y in Enumerable.Range(0, h) select (x, y, Color.White)).ToArray());
         var scaled = lit(75, 75);
         scaled.AdaptToScaledImage();
-        Assert.Equal((74, 74), (scaled.Width, scaled.Height));
+        Assert.Equal((75, 75), (scaled.Width, scaled.Height));
         var cut = lit(75, 50);
         cut.AdaptToScaledImage();
         Assert.Equal((100, 100), (cut.Width, cut.Height));

@@ -83,6 +83,12 @@ public class StartTests : IClassFixture<StubServer>
         await MainApplication.Activate(shown.Add, () => false);
         SensorNetworkCore.SetFakePost(null);
         Assert.Equal(new[] {"Sensor code: " + created["code"] + "\nAccount: alice"}, shown);
+
+        // An id in the old file is converted to the current one and still loads at the start after.
+        File.Move(Directories.AppData + "\\sensor_id.dat", Directories.AppData + "\\sensor_id_dev.dat");
+        SensorIdManager.Instance.Init();
+        SensorIdManager.Instance.Init();
+        Assert.Equal((string)created["token"], SensorIdManager.GetSensorId());
     }
 
     [Fact]

@@ -465,8 +465,8 @@ public class BitmapAnalyzer
         if (Math.Abs(heightFac - widthFac) < 0.05f)
         {
             Logging.Warn("scaled nvidia image? " + maxXF + " " + maxYF);
-            Width = maxXF - 1;
-            Height = maxYF - 1;
+            Width = maxXF;
+            Height = maxYF;
         }
     }
 

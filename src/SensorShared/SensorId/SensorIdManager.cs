@@ -35,9 +35,8 @@ namespace SensorShared.SensorId
                     Logging.Info("Converting old sensor data");
                     var oldLines = File.ReadAllLines(SensorFileNameOld);
                     File.Delete(SensorFileNameOld);
-                    // After conversion it returns early and is never saved, so this data exists in
-                    // memory only until SetActivated.
-                    SensorId = new SensorIdData {Digits = oldLines[0], Uuid = oldLines[1], AccountId = oldLines[2]};
+                    // The converted data is saved to the current file, which the next start loads.
+                    SetActivated(new SensorIdData {Digits = oldLines[0], Uuid = oldLines[1], AccountId = oldLines[2]});
                     return;
                 }
                 catch (Exception e)
