@@ -101,7 +101,7 @@ namespace PUBGSensor.net
                     var jsonObject = JObject.Parse(postJson);
                     var sen = ((JObject) jsonObject["sensor"]);
                     var token = (string) sen["token"];
-                    return new SensorIdData() {Digits = (string) sen["code"], Uuid = (string) token};
+                    return new SensorIdData() {Digits = (string) sen["code"], Uuid = token};
                 }
             }
 
